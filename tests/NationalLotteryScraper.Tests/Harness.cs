@@ -37,6 +37,7 @@ namespace NationalLotteryScraper.Tests
             var configHome = Path.Combine(Path.GetTempPath(), "nls-tests-" + Guid.NewGuid());
             Directory.CreateDirectory(configHome);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", configHome);
+            AppDomain.CurrentDomain.ProcessExit += (sender, e) => Directory.Delete(configHome, true);
             var folders = new VersionCheck();
             folders.CreateAppDataFolders();
             MainFolder = folders.MainFolderName;
