@@ -165,13 +165,13 @@ namespace NationalLotteryScraper
                     {
                         _emailSettings = EmailSettings.LoadFromFile(_settingsFileName);
                     }
-                    catch (XmlException xEx)
+                    catch (InvalidOperationException xEx)
                     {
                         // Something's gone wrong, like a malformed XML. Print out the error message
                         Console.WriteLine("Error loading EmailSettings.xml:");
                         Console.WriteLine(xEx.Message);
-                        // Only XmlException is handled here; any other load failure reaches the
-                        // outer catch.
+                        // XmlSerializer wraps the XmlException of a malformed file in an
+                        // InvalidOperationException; any other load failure reaches the outer catch.
                         return;
                     }
                     AppendToLog("Sending e-mail");

@@ -79,6 +79,18 @@ namespace NationalLotteryScraper.Tests
             Assert.DoesNotContain("Something has gone wrong", output);
             Assert.Empty(_smtp.Messages);
         }
+
+        [Fact]
+        public void AMalformedSettingsFileIsReportedAndNoMailIsSent()
+        {
+            File.WriteAllText(_settingsFileName, File.ReadAllText(_settingsFileName).Replace("</SmtpServer>", "</SmtpServer"));
+
+            string output = Harness.Run("--noversioncheck", "--nolottoplus", "--nopowerball");
+
+            Assert.Contains("Error loading EmailSettings.xml:", output);
+            Assert.DoesNotContain("Something has gone wrong", output);
+            Assert.Empty(_smtp.Messages);
+        }
     }
 
     public class EmailSettingsTests
