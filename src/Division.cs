@@ -10,9 +10,6 @@ namespace NationalLotteryScraper
         private Guid _divisionId = Guid.NewGuid();
 
         public int NumberOfWinners { get; set; }
-        /// <summary>
-        /// Stored as float, so large payouts lose precision in the cents.
-        /// </summary>
-        public float PayoutPerWinner { get; set; }
+        public decimal PayoutPerWinner { get; set; }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 
 namespace NationalLotteryScraper
@@ -156,10 +157,9 @@ namespace NationalLotteryScraper
             // Thousands commas are removed before parsing, e.g. "R 1,234,567.80" gives
             // "1234567.80".
             _payoutText = _payoutText.Replace(",", string.Empty).Replace(TEXT_INDICATES_PAYOUT_PER_WINNER, string.Empty);
-            float _payout;
-            // Uses the current culture, so a culture with a comma decimal separator would read the
-            // value differently.
-            bool _isPayout = float.TryParse(_payoutText, out _payout);
+            decimal _payout;
+            // The page always writes a dot before the cents, whatever the machine's culture.
+            bool _isPayout = decimal.TryParse(_payoutText, NumberStyles.Number, CultureInfo.InvariantCulture, out _payout);
             if (!_isPayout)
             {
                 throw new FormatException("Found a false positive on payout per winner");

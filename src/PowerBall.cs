@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 
 namespace NationalLotteryScraper
@@ -132,8 +133,8 @@ namespace NationalLotteryScraper
             int substringLength2 = indexOfEndOfPayout - indexOfPayoutPerWinner;
             string _payoutText = mainFileText.Substring(indexOfPayoutPerWinner, substringLength2);
             _payoutText = _payoutText.Replace(",", string.Empty).Replace(TEXT_INDICATES_PAYOUT_PER_WINNER, string.Empty);
-            float _payout;
-            bool _isPayout = float.TryParse(_payoutText, out _payout);
+            decimal _payout;
+            bool _isPayout = decimal.TryParse(_payoutText, NumberStyles.Number, CultureInfo.InvariantCulture, out _payout);
             if (!_isPayout)
             {
                 throw new FormatException("Found a false positive on payout per winner");

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using Xunit;
 
@@ -54,6 +55,32 @@ namespace NationalLotteryScraper.Tests
                 powerBallPage.PopulateBallNumbers();
                 powerBallPage.PopulateDivisionsAndWinners();
             });
+        }
+
+        [Fact]
+        public void APayoutInTheMillionsWithCentsIsReadExactlyInACommaDecimalCulture()
+        {
+            Harness.ServeSite(null);
+            Harness.Pages[Harness.LottoUrl] = Harness.LottoPage("3 11 19 27 35 43 49", 7, 2500).Replace("R 800,000.50", "R 11,482,305.20");
+            Harness.Pages[Harness.PowerBallUrl] = Harness.PowerBallPage("5 10 15 20 25", "9", 8).Replace("800,000.50", "20,512,867.31");
+            var lotto = new LottoAndLottoPlus(Harness.LottoUrl, LottoAndLottoPlus.Type.Lotto);
+            var powerBall = new PowerBall(Harness.PowerBallUrl);
+            lotto.Download();
+            powerBall.Download();
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                lotto.PopulateDivisionsAndWinners();
+                powerBall.PopulateDivisionsAndWinners();
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+
+            Assert.Equal(11482305.20m, lotto.DivisionsAndWinners[0].PayoutPerWinner);
+            Assert.Equal(20512867.31m, powerBall.DivisionsAndWinners[0].PayoutPerWinner);
         }
 
         [Fact]
