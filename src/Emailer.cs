@@ -191,17 +191,20 @@ namespace NationalLotteryScraper
             var body = new StringBuilder();
             body.Append("  Balls: ");
 
+            var position = 0;
             balls.ForEach(ball =>
             {
-                // The last ball is identified by its position in the list.
-                if (balls.IndexOf(ball) == balls.Count - 1)
+                // The last ball is identified by its counted position in the list, so a last ball
+                // equal to an earlier one is still labelled.
+                var isLastBall = position++ == balls.Count - 1;
+                if (isLastBall)
                 {
                     body.Append("(" + lastBallName + " ");
                 }
 
                 body.Append(ball);
 
-                if (balls.IndexOf(ball) == balls.Count - 1)
+                if (isLastBall)
                 {
                     body.Append(")");
                 }

@@ -247,12 +247,12 @@ namespace NationalLotteryScraper
             Console.Write("  ");
             // The first six balls are gathered into one line, and the seventh writes that line
             // with the bonus appended, so the drawn balls are logged only when a seventh ball
-            // exists.
+            // exists. A running counter is used instead of IndexOf, so a bonus ball equal to a
+            // main ball is still labelled correctly.
+            int _ballIndex = 0;
             _lottoData.Balls.ForEach(delegate(byte ball)
             {
-                // IndexOf returns the first match, so a bonus ball equal to a main ball counts as
-                // index below 6 and the line is never written.
-                if (_lottoData.Balls.IndexOf(ball) < 6)
+                if (_ballIndex++ < 6)
                 {
                     _balls.Append(ball + " ");
                 }

@@ -58,6 +58,19 @@ namespace NationalLotteryScraper.Tests
         }
 
         [Fact]
+        public void ALastBallEqualToAnEarlierBallIsStillLabelled()
+        {
+            Harness.Pages[Harness.LottoUrl] = Harness.LottoPage("3 11 19 27 35 43 11", 7, 2500);
+            Harness.Pages[Harness.PowerBallUrl] = Harness.PowerBallPage("5 10 15 20 25", "10", 8);
+
+            string output = Harness.Run("--noversioncheck", "--nolottoplus");
+
+            Assert.Contains(" 3 11 19 27 35 43 (Bonus 11)", output);
+            Assert.Contains("  Balls: 3 11 19 27 35 43 (Bonus 11)\r\n", _smtp.Messages[0].Text);
+            Assert.Contains("  Balls: 5 10 15 20 25 (PowerBall 10)\r\n", _smtp.Messages[0].Text);
+        }
+
+        [Fact]
         public void FakeMailOnlyPrintsWhoWouldGetTheMail()
         {
             string output = Harness.Run("--noversioncheck", "--fakemail");
