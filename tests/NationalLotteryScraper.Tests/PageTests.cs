@@ -65,13 +65,14 @@ namespace NationalLotteryScraper.Tests
             Harness.Pages[Harness.PowerBallUrl] = Harness.PowerBallPage("5 10 15 20 25", "9", 8).Replace("800,000.50", "20,512,867.31");
             var lotto = new LottoAndLottoPlus(Harness.LottoUrl, LottoAndLottoPlus.Type.Lotto);
             var powerBall = new PowerBall(Harness.PowerBallUrl);
-            lotto.Download();
-            powerBall.Download();
             var culture = CultureInfo.CurrentCulture;
             CultureInfo.CurrentCulture = new CultureInfo("de-DE");
             try
             {
+                // Each page is read before the next download, which may get the same file name.
+                lotto.Download();
                 lotto.PopulateDivisionsAndWinners();
+                powerBall.Download();
                 powerBall.PopulateDivisionsAndWinners();
             }
             finally
