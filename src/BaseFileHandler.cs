@@ -42,7 +42,7 @@ namespace NationalLotteryScraper
 
             // Step 1
             // Start by using the web client class to copy the file from the web to our local machine.
-            WebClient client = new WebClient();
+            using WebClient client = new WebClient();
 
             // Copy the file from the web to the local machine
             client.DownloadFile(_url, this.FileName);

@@ -19,7 +19,7 @@ namespace NationalLotteryScraper
         {
             // One client is shared by all sends. An exception from Send stops the loop, so later
             // subscribers are not mailed.
-            var smtp = new SmtpClient(settings.SmtpServer, settings.SmtpServerPort);
+            using var smtp = new SmtpClient(settings.SmtpServer, settings.SmtpServerPort);
 
             settings.EmailAddresses.ForEach(address =>
             {
@@ -76,7 +76,7 @@ namespace NationalLotteryScraper
                     //
                     // Setup the MailMessage and mail.
                     //
-                    MailMessage mail = new MailMessage();
+                    using MailMessage mail = new MailMessage();
                     mail.From = new MailAddress(settings.FromAddress, settings.FromDisplayName);
                     mail.To.Add(new MailAddress(address.Address, address.DisplayName));
                     // The subject lists only the games actually included. For Lotto and PowerBall

@@ -50,8 +50,7 @@ namespace NationalLotteryScraper
 
             // Read the file, and look for Lotto URL
             string mainFileText = File.ReadAllText(base.FileName);
-            // Only the Lotto lookup checks for a missing marker; in the other two a missing marker
-            // gives IndexOf -1, and the next IndexOf call with that start index throws.
+            // Each lookup throws FormatException when its marker is missing.
             PopulateLottoUrlField(mainFileText);
             PopulatePowerballUrlField(mainFileText);
             PopulateLottoPlusUrlField(mainFileText);
@@ -89,6 +88,11 @@ namespace NationalLotteryScraper
         private void PopulateLottoPlusUrlField(string mainFileText)
         {
             int indexOfLottoPlusUrlText = mainFileText.IndexOf(TEXT_INDICATES_LOTTO_PLUS_URL);
+            if (indexOfLottoPlusUrlText == -1)
+            {
+                throw new FormatException("No game URLs found!");
+            }
+
             int indexOfEndOfLottoPlusUrlText = mainFileText.IndexOf(TEXT_INDICATES_END_OF_URL, indexOfLottoPlusUrlText);
             int lottoPlusUrlLength = indexOfEndOfLottoPlusUrlText - indexOfLottoPlusUrlText;
             this.LottoPlusUrl = MainUrl + mainFileText.Substring(indexOfLottoPlusUrlText, lottoPlusUrlLength).Replace("\"", string.Empty);
@@ -103,6 +107,11 @@ namespace NationalLotteryScraper
         private void PopulatePowerballUrlField(string mainFileText)
         {
             int indexOfPowerballUrlText = mainFileText.IndexOf(TEXT_INDICATES_POWERBALL_URL);
+            if (indexOfPowerballUrlText == -1)
+            {
+                throw new FormatException("No game URLs found!");
+            }
+
             int indexOfEndOfPowerballUrlText = mainFileText.IndexOf(TEXT_INDICATES_END_OF_URL, indexOfPowerballUrlText);
             int PowerballUrlLength = indexOfEndOfPowerballUrlText - indexOfPowerballUrlText;
             this.PowerballUrl = MainUrl + mainFileText.Substring(indexOfPowerballUrlText, PowerballUrlLength).Replace("\"", string.Empty);

@@ -44,7 +44,7 @@ namespace NationalLotteryScraper
         public void DoVersionCheck()
         {
             // First check if create the data folder
-            if (string.IsNullOrEmpty(tempFolderName))
+            if (!System.IO.Directory.Exists(tempFolderName))
             {
                 throw new System.IO.DirectoryNotFoundException("Temp folder not yet created");
             }
@@ -53,7 +53,7 @@ namespace NationalLotteryScraper
             MainClass.AppendToLog("Checking versions...");
 
             // Create the web client for our version file...
-            System.Net.WebClient wc = new System.Net.WebClient();
+            using System.Net.WebClient wc = new System.Net.WebClient();
 
             // Build the path to the version file
             string versionFile = tempFolderName + System.IO.Path.DirectorySeparatorChar + "version.txt";
@@ -66,13 +66,13 @@ namespace NationalLotteryScraper
                 wc.DownloadFile("http://updates.example/version.txt", versionFile);
 
                 // Read the file
-                String strLatestVersion = System.IO.File.ReadAllText(versionFile);
+                String strLatestVersion = System.IO.File.ReadAllText(versionFile).Trim();
 
                 MainClass.AppendToLog("Your version: " + this.Version);
                 MainClass.AppendToLog("Latest version: " + strLatestVersion);
 
-                // Compared as exact strings, so trailing whitespace or a newline in the downloaded
-                // file counts as a different version.
+                // Compared as exact strings once the file's surrounding whitespace and newline are
+                // trimmed.
                 if (strLatestVersion != this.Version)
                 {
                     MainClass.AppendToLog("Please download the latest version from\r\n http://updates.example/");
