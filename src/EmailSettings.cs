@@ -82,10 +82,10 @@ namespace NationalLotteryScraper
 		/// </summary>
 		public static void CreateDefaultSettings(string fileName)
 		{
-			EmailSettings functionEmailSettings = new EmailSettings();
-			functionEmailSettings.SmtpServer = "localhost";
-			functionEmailSettings.SmtpServerPort = 25;
-            functionEmailSettings.EmailAddresses = new List<EmailAddress>(3);
+			EmailSettings defaultSettings = new EmailSettings();
+			defaultSettings.SmtpServer = "localhost";
+			defaultSettings.SmtpServerPort = 25;
+            defaultSettings.EmailAddresses = new List<EmailAddress>(3);
 
             // With i running from 0 to 3, address0 gets Lotto only, address1 adds Lotto Plus,
             // address2 adds PowerBall, and address3 gets all three and is an administrator. The
@@ -104,10 +104,10 @@ namespace NationalLotteryScraper
                 if (i == 3)
                     emailAddress.IsAdmin = true;
 
-                functionEmailSettings.EmailAddresses.Add(emailAddress);
+                defaultSettings.EmailAddresses.Add(emailAddress);
             }
 
-			functionEmailSettings.SaveToFile(fileName);
+			defaultSettings.SaveToFile(fileName);
 		}
 
         public string FromAddress { get; set; }

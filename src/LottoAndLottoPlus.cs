@@ -188,10 +188,10 @@ namespace NationalLotteryScraper
             }
 
             int indexOfBallNumberEnd = mainFileText.IndexOf(TEXT_INDICATES_END_OF_BALL_NUMBER, lastBallNumberIndex);
-            int indexOfBallNumberLength = indexOfBallNumberEnd - lastBallNumberIndex;
+            int ballNumberLength = indexOfBallNumberEnd - lastBallNumberIndex;
             // Text runs from the marker to the first '.', e.g. "images/balls/ball_23.gif" gives
             // "23".
-            string _numberText = mainFileText.Substring(lastBallNumberIndex, indexOfBallNumberLength);
+            string _numberText = mainFileText.Substring(lastBallNumberIndex, ballNumberLength);
             _numberText = _numberText.Replace(TEXT_INDICATES_BALL_NUMBER, string.Empty);
             byte _number;
             // A value outside 0 to 255 or not a number throws FormatException.

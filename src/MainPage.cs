@@ -113,8 +113,8 @@ namespace NationalLotteryScraper
             }
 
             int indexOfEndOfPowerballUrlText = mainFileText.IndexOf(TEXT_INDICATES_END_OF_URL, indexOfPowerballUrlText);
-            int PowerballUrlLength = indexOfEndOfPowerballUrlText - indexOfPowerballUrlText;
-            this.PowerballUrl = MainUrl + mainFileText.Substring(indexOfPowerballUrlText, PowerballUrlLength).Replace("\"", string.Empty);
+            int powerballUrlLength = indexOfEndOfPowerballUrlText - indexOfPowerballUrlText;
+            this.PowerballUrl = MainUrl + mainFileText.Substring(indexOfPowerballUrlText, powerballUrlLength).Replace("\"", string.Empty);
         }
     }
 }

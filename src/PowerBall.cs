@@ -163,8 +163,8 @@ namespace NationalLotteryScraper
             }
 
             int indexOfBallNumberEnd = mainFileText.IndexOf(TEXT_INDICATES_END_OF_BALL_NUMBER, lastBallNumberIndex);
-            int indexOfBallNumberLength = indexOfBallNumberEnd - lastBallNumberIndex;
-            string _numberText = mainFileText.Substring(lastBallNumberIndex, indexOfBallNumberLength);
+            int ballNumberLength = indexOfBallNumberEnd - lastBallNumberIndex;
+            string _numberText = mainFileText.Substring(lastBallNumberIndex, ballNumberLength);
             _numberText = _numberText.Replace(TEXT_INDICATES_BALL_NUMBER, string.Empty);
             byte _number;
             bool _isNumber = byte.TryParse(_numberText, out _number);
@@ -192,8 +192,8 @@ namespace NationalLotteryScraper
             }
 
             int indexOfBallNumberEnd = mainFileText.IndexOf(TEXT_INDICATES_END_OF_BALL_NUMBER, powerBallNumberIndex);
-            int indexOfBallNumberLength = indexOfBallNumberEnd - powerBallNumberIndex;
-            string _numberText = mainFileText.Substring(powerBallNumberIndex, indexOfBallNumberLength);
+            int ballNumberLength = indexOfBallNumberEnd - powerBallNumberIndex;
+            string _numberText = mainFileText.Substring(powerBallNumberIndex, ballNumberLength);
             _numberText = _numberText.Replace(TEXT_INDICATES_POWERBALL_NUMBER, string.Empty);
             byte _number;
             bool _isNumber = byte.TryParse(_numberText, out _number);
