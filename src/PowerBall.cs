@@ -201,8 +201,6 @@ namespace NationalLotteryScraper
             {
                 throw new FormatException("Found a false positive for a ball number");
             }
-            
-            powerBallNumberIndex++;
 
             return _number;
         }
